@@ -141,7 +141,7 @@ namespace SCardSniffer2
 				{
 					pipe = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut);
 					// Times out while the driver side is not there
-					pipe.Connect(250);
+					pipe.Connect(50);
 					Logger.Info("Connected to the driver side on {0}", pipeName);
 
 					byte[] command;
@@ -154,6 +154,7 @@ namespace SCardSniffer2
 				}
 				catch (TimeoutException)
 				{
+					Thread.Sleep(200);
 				}
 				catch (Exception e)
 				{
