@@ -133,6 +133,17 @@ namespace VeldaNix.LibCs
 
         public static string ToHex(byte[] buffer, int length) { return ToHex(buffer, 0, length); }
 
+        /// <summary>The stand-ins' own reading of hexadecimal text.</summary>
+        internal static byte[] FromHex(string hex)
+        {
+            if (hex.Length % 2 != 0)
+                throw new FormatException("Odd number of hexadecimal digits");
+            byte[] bytes = new byte[hex.Length / 2];
+            for (int i = 0; i < bytes.Length; i++)
+                bytes[i] = Convert.ToByte(hex.Substring(2 * i, 2), 16);
+            return bytes;
+        }
+
         public static string ToHex(byte[] buffer, int offset, int length)
         {
             StringBuilder sb = new StringBuilder();

@@ -1,8 +1,7 @@
 // Stand-in for the maker's licence library (VeldaNix.Licenses), which can't be had: it accepts no
 // licence. Only the members that the PC/SC Bridge library's License class calls.
-using System;
 using System.IO;
-using System.Linq;
+using VeldaNix.LibCs;
 
 namespace VeldaNix.Licenses
 {
@@ -42,7 +41,7 @@ namespace VeldaNix.Licenses
 
         public string SerializeRequest()
         {
-            return string.Format("SoftwareId={0};UsageLimitType={1};UsageLimitData={2}", softwareId, usageLimitType, BitConverter.ToString(usageLimitData).Replace("-", ""));
+            return string.Format("SoftwareId={0};UsageLimitType={1};UsageLimitData={2}", softwareId, usageLimitType, BinConvert.ToHex(usageLimitData));
         }
     }
 
@@ -51,8 +50,7 @@ namespace VeldaNix.Licenses
         /// <summary>This machine's id: the bytes of /etc/machine-id.</summary>
         public static byte[] ReadId()
         {
-            string hex = File.ReadAllText("/etc/machine-id").Trim();
-            return Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(2 * i, 2), 16)).ToArray();
+            return BinConvert.FromHex(File.ReadAllText("/etc/machine-id").Trim());
         }
     }
 }

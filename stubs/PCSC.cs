@@ -192,10 +192,7 @@ namespace VeldaNix.PCSC
 
         public CardBuffer(string hex)
         {
-            hex = new string(hex.Where(c => !char.IsWhiteSpace(c)).ToArray());
-            if (hex.Length % 2 != 0)
-                throw new FormatException("Odd number of hexadecimal digits");
-            bytes = Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(2 * i, 2), 16)).ToArray();
+            bytes = BinConvert.FromHex(new string(hex.Where(c => !char.IsWhiteSpace(c)).ToArray()));
         }
 
         public string AsString(string separator)
