@@ -16,7 +16,7 @@ namespace VeldaNix.PCSC
         public const uint SCOPE_SYSTEM = 2;
         public const uint SHARE_SHARED = 2;
         public const uint PROTOCOL_T0 = 1, PROTOCOL_T1 = 2;
-        public const uint LEAVE_CARD = 0, UNPOWER_CARD = 2;
+        public const uint UNPOWER_CARD = 2;
         public const uint INFINITE = 0xFFFFFFFF;
         public const uint S_SUCCESS = 0, E_CANCELLED = 0x80100002;
         public const uint STATE_CHANGED = 0x0002, STATE_UNKNOWN = 0x0004, STATE_UNAVAILABLE = 0x0008, STATE_EMPTY = 0x0010,

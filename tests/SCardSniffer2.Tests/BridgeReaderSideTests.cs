@@ -6,7 +6,6 @@ using System.Threading;
 using VeldaNix.PCSC.Bridge;
 using Xunit;
 using static SCardSniffer2.Tests.Helpers;
-using Type = SCardSniffer2.ReaderEvent.ReaderEventType;
 
 namespace SCardSniffer2.Tests
 {

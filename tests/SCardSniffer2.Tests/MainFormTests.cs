@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using VeldaNix.LibCs;
 using VeldaNix.LibCs.Windows.Forms;
 using VeldaNix.PCSC.Bridge.Driver;
-using VeldaNix.PCSC.Forms;
 using Xunit;
 using static SCardSniffer2.Tests.Helpers;
 
