@@ -75,16 +75,23 @@ namespace SCardSniffer2
 			Stop();
 		}
 
-		private void Push(ReaderEvent.ReaderEventType type, byte[] data)
+		/// <summary>
+		/// A reply is linked to the command it answers, both ways, before it is pushed.
+		/// </summary>
+		private ReaderEvent Push(ReaderEvent.ReaderEventType type, byte[] data, ReaderEvent command = null)
 		{
 			// The lock keeps the two threads' events in the order of their Delta.
 			lock (clock)
 			{
 				if (!running)
-					return;
+					return null;
 				TimeSpan now = clock.Elapsed;
-				pusher(new ReaderEvent() { Type = type, Data = (data != null) ? BinConvert.ToHex(data) : null, Delta = now - lastEventTime });
+				ReaderEvent ev = new ReaderEvent() { Type = type, Data = (data != null) ? BinConvert.ToHex(data) : null, Delta = now - lastEventTime, RelatedReaderEvent = command };
+				if (command != null)
+					command.RelatedReaderEvent = ev;
+				pusher(ev);
 				lastEventTime = now;
+				return ev;
 			}
 		}
 
@@ -176,6 +183,7 @@ namespace SCardSniffer2
 			byte[] data = command.Skip(10).ToArray();
 			byte[] response = null;
 			uint rc;
+			ReaderEvent sent;
 
 			switch (command[0])
 			{
@@ -191,17 +199,17 @@ namespace SCardSniffer2
 					return Reply(command, SlotStatus, SCARD.S_SUCCESS, null, 0);
 
 				case XfrBlock:
-					Push(ReaderEvent.ReaderEventType.XfrToCard, data);
+					sent = Push(ReaderEvent.ReaderEventType.XfrToCard, data);
 					rc = SCARD.Transmit(hCard, protocol, data, out response);
 					if (rc == SCARD.S_SUCCESS)
-						Push(ReaderEvent.ReaderEventType.XfrFromCard, response);
+						Push(ReaderEvent.ReaderEventType.XfrFromCard, response, sent);
 					return Reply(command, DataBlock, rc, response, ErrorIccMute);
 
 				case Escape:
-					Push(ReaderEvent.ReaderEventType.EscToReader, data);
+					sent = Push(ReaderEvent.ReaderEventType.EscToReader, data);
 					rc = SCARD.Control(hCard, SCARD.CTL_CODE(IoctlCcidEscape), data, out response);
 					if (rc == SCARD.S_SUCCESS)
-						Push(ReaderEvent.ReaderEventType.EscFromReader, response);
+						Push(ReaderEvent.ReaderEventType.EscFromReader, response, sent);
 					return Reply(command, EscapeAnswer, rc, response, ErrorIccMute);
 
 				case GetSlotStatus:

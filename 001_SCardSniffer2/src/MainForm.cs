@@ -940,12 +940,14 @@ namespace SCardSniffer2
 		{
 			lvEvents.Items.Clear();
 			ShowReaderEvent(null);
+			UpdateForm();
 		}
 
 		void miClear_Click(object sender, EventArgs e)
 		{
 			lvEvents.Items.Clear();
 			ShowReaderEvent(null);
+			UpdateForm();
 		}
 
 		void btnPauseScrolling_CheckedChanged(object sender, EventArgs e)

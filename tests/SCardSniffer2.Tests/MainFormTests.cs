@@ -181,6 +181,8 @@ namespace SCardSniffer2.Tests
                 Call(form, "btnClear_Click", null, EventArgs.Empty);
                 Assert.Empty(Rows(form));
                 Assert.Empty(Get<TabControl>(form, "tabControl").TabPages);
+                Assert.False(Get<Button>(form, "btnClear").Enabled);
+                Assert.False(Get<ToolStripMenuItem>(form, "miSave").Enabled);
             }
         }
 
