@@ -91,7 +91,9 @@ namespace SCardSniffer2.Tests
 
                 Assert.Equal(new[] { "XfrToCard 00B0000002", "PowerOn " + CardAtr, "XfrToCard 00A4040002A0B100", "XfrFromCard A0B19000", "PowerOff" },
                     Events().Where(e => !e.StartsWith("Reader") && !e.StartsWith("Card")));
-                ReaderEvent reply = events.Single(e => e.Type == ReaderEvent.ReaderEventType.XfrFromCard);
+                ReaderEvent reply;
+                lock (events)
+                    reply = events.Single(e => e.Type == ReaderEvent.ReaderEventType.XfrFromCard);
                 Assert.Equal("00A4040002A0B100", reply.RelatedReaderEvent.Data);
                 Assert.Same(reply, reply.RelatedReaderEvent.RelatedReaderEvent);
             }
