@@ -63,6 +63,10 @@ namespace SCardSniffer2
 		/// then sets this flag and closes again, and that second FormClosing is let through.
 		/// </summary>
 		bool acceptClose = false;
+		/// <summary>
+		/// Set by the first close request, so a close while the teardown runs starts no second one.
+		/// </summary>
+		bool closeRequested = false;
 		bool contentSaved = false;
 		bool contentLoaded = false;
 
@@ -992,7 +996,19 @@ namespace SCardSniffer2
 				// Invoke calls from BeginWait and EndWait while the driver is removed.
 				e.Cancel = true;
 
-				workThread = new Thread(FormClosingProc);
+				if (closeRequested)
+					return;
+				closeRequested = true;
+
+				// A teardown asked for while the startup checks still run waits for them, so the
+				// two never work on the driver instance at the same time.
+				Thread shownThread = workThread;
+				workThread = new Thread(() =>
+				{
+					if (shownThread != null)
+						shownThread.Join();
+					FormClosingProc();
+				});
 				workThread.Start();
 			}
 		}
@@ -1002,7 +1018,7 @@ namespace SCardSniffer2
 
 		void miSave_Click(object sender, EventArgs e)
 		{
-			string filename = String.Format("scardsniffer_{0}.scardcap", DateTime.Now.ToString("yyyy-MM-dd_hh-mm"));
+			string filename = String.Format("scardsniffer_{0}.scardcap", DateTime.Now.ToString("yyyy-MM-dd_HH-mm"));
 			saveFileDialog.FileName = filename;
 
 			if (saveFileDialog.ShowDialog() == DialogResult.OK)

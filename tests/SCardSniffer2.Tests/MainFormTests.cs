@@ -46,10 +46,26 @@ namespace SCardSniffer2.Tests
                 Assert.True(Get<ToolStripMenuItem>(form, "uninstallDriverToolStripMenuItem").Enabled);
                 Assert.True(Get<ToolStripMenuItem>(form, "miSelectReader").Enabled);
 
+                // A second close while the teardown runs starts no second teardown, which would
+                // find the instance gone and show an error
+                bool dialogShown = false;
                 form.Close();
-                Assert.True(Pump(() => form.IsDisposed));
+                form.Close();
+                Assert.True(Pump(() => (dialogShown |= Application.OpenForms.Cast<Form>().Any(f => f.Modal)) || form.IsDisposed));
+                Assert.False(dialogShown);
                 Assert.DoesNotContain(free, InstanceNumbers());
                 Assert.Contains(kept, InstanceNumbers());
+
+                // A close while the startup install is held back waits for it, then removes the instance
+                Assert.True(DriverInstaller.EnterExclusive());
+                form = NewMainForm();
+                form.Show();
+                Assert.True(Pump(() => Get<Label>(form, "lbWaitDetail").Text.StartsWith("Installing")));
+                form.Close();
+                Assert.False(Pump(() => form.IsDisposed, 1000));
+                DriverInstaller.LeaveExclusive();
+                Assert.True(Pump(() => form.IsDisposed));
+                Assert.DoesNotContain(free, InstanceNumbers());
             }
             finally
             {

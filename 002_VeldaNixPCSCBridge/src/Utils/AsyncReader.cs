@@ -41,7 +41,8 @@ namespace VeldaNix.PCSC.Bridge.Utils
             {
                 logger.debug("(go to next read)");
             }
-            writeEventDone.Set();
+            if (!disposed)
+                writeEventDone.Set();
         }
 
         private void WaitEndOfWrite()
@@ -50,7 +51,8 @@ namespace VeldaNix.PCSC.Bridge.Utils
             {
                 logger.debug("(wait end of write)");
             }
-            writeEventDone.WaitOne();
+            if (!disposed)
+                writeEventDone.WaitOne();
         }
 
         private unsafe void DoReadOperation()
@@ -97,7 +99,7 @@ namespace VeldaNix.PCSC.Bridge.Utils
 
         protected void ReadCompletionError()
         {
-            if (!disposed)
+            if (!disposed && (OffReceived != null))
             {
                 OffReceived(null, new EventArgs());
             }
@@ -150,7 +152,8 @@ namespace VeldaNix.PCSC.Bridge.Utils
             {
                 // nature de la destruction du thread de lecture
                 WaitEndOfWrite();
-                DoReadOperation();
+                if (!disposed)
+                    DoReadOperation();
             }
         }
 
@@ -165,6 +168,9 @@ namespace VeldaNix.PCSC.Bridge.Utils
                     catch { }
                     if (writeEventDone != null)
                     {
+                        // Releases a read thread that waits for the end of a write: it reads no more
+                        disposed = true;
+                        writeEventDone.Set();
                         writeEventDone.Dispose();
                         writeEventDone = null;
                     }
@@ -201,6 +207,8 @@ namespace VeldaNix.PCSC.Bridge.Utils
                                 logger.trace("(received, invalid buffer, discarding it)");
                                 logger.debug(BinConvert.ToHex(m_Buffer));
                                 bResult = false;
+                                // Nothing goes to the driver side, so nothing else lets the next read start
+                                GoToNextRead();
                                 break;
                             case 1:
                                 break;
@@ -269,7 +277,7 @@ namespace VeldaNix.PCSC.Bridge.Utils
             if (i >= cmde.Length)
             {
                 logger.error("Garbage {0}", BinConvert.ToHex(cmde, 10));
-                return 1;
+                return 0;
             }
 
             if (cmde.Length > (4 + i))

@@ -33,19 +33,17 @@ namespace VeldaNix.PCSC.Bridge.Utils
             m_DeviceIOControl = bType;
         }
 
-        //timeout avec WaitOne
+        //waits with WaitOne until the previous write has completed
         public void OnDataToWrite(byte[] buffer, int offset, int count)
         {
             if (!m_StreamHandle.IsClosed)
             {
                 lock (Buffer) // on peut lire en même temps qu'écrire
                 {
+                    m_Flushed.WaitOne(); // The buffer is not filled again while the driver still reads it
                     Array.Copy(buffer, offset, m_Buffer, 0, count);
                     this.Length = count;
-                    if (m_Flushed.WaitOne(0)) // A timout done to not be stopped
-                    {
-                        DoWriteOperation();
-                    }
+                    DoWriteOperation();
                 }
             }
             else
@@ -63,6 +61,7 @@ namespace VeldaNix.PCSC.Bridge.Utils
             lock (m_Buffer)
             {
                 if (this.Length == 0) return; // Since the task is async. This can maybe be done after m_Flushed.WaitOne();
+                m_Flushed.Reset(); // Set again once the write has completed
                 if (m_DeviceIOControl)
                 {
                     Overlapped ovl = new Overlapped();
@@ -146,6 +145,7 @@ namespace VeldaNix.PCSC.Bridge.Utils
             finally
             {
                 Overlapped.Free(nativeOverlapped);
+                m_Flushed.Set();
             }
         }
 
@@ -219,23 +219,27 @@ namespace VeldaNix.PCSC.Bridge.Utils
             finally
             {
                 Overlapped.Free(nativeOverlapped);
+                m_Flushed.Set();
             }
         }
 
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && !IsDisposed)
             {
                 //For some reason, DeviceIOControl still process a read even if the communication break
                 try { UnsafeNativeMethods.CancelIoEx(m_StreamHandle, System.IntPtr.Zero); }
                 catch { }
+                m_Flushed.WaitOne(); // The cancelled write has come back, so no callback sets the event after this
                 m_Flushed.Dispose();
                 m_StreamHandle.Close();
+                m_Buffer = null;
             }
         }
 
         public void Dispose()
         {
+            Dispose(true);
         }
 
         protected bool IsDisposed

@@ -11,7 +11,7 @@ namespace VeldaNix.PCSC.Bridge.Utils
 
         public static int HResultFromWin32(int win32)
         {
-            if (win32 < 0)
+            if (win32 <= 0)
                 return win32;
             return (int)(0x80070000 + (win32 & 0xFFFF));
         }
