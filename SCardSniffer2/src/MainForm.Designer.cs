@@ -476,7 +476,7 @@ namespace SCardSniffer2
 			this.uninstallDriverToolStripMenuItem.Name = "uninstallDriverToolStripMenuItem";
 			this.uninstallDriverToolStripMenuItem.Size = new System.Drawing.Size(185, 22);
 			this.uninstallDriverToolStripMenuItem.Text = "&Uninstall driver";
-			this.uninstallDriverToolStripMenuItem.Click += new System.EventHandler(this.muUninstall_Click);
+			this.uninstallDriverToolStripMenuItem.Click += new System.EventHandler(this.miUninstall_Click);
 			// 
 			// helpToolStripMenuItem
 			// 

@@ -377,7 +377,7 @@ namespace SCardSniffer2
 			driverInstanceNumber = -1;
 		}
 
-		void muUninstall_Click(object sender, EventArgs e)
+		void miUninstall_Click(object sender, EventArgs e)
 		{
 			BeginWait(String.Format(T._("Uninstalling the '{0}' virtual PC/SC reader"), ReaderProductName));
 			UninstallDriver();
@@ -1059,9 +1059,9 @@ namespace SCardSniffer2
 				lvEvents.BeginUpdate();
 
 				lvEvents.Items.Clear();
-				foreach (ReaderEvent e2 in list.Events)
+				foreach (ReaderEvent readerEvent in list.Events)
 				{
-					AddReaderEvent(e2);
+					AddReaderEvent(readerEvent);
 				}
 
 				lvEvents.EndUpdate();

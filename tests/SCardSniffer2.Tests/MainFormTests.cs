@@ -106,7 +106,7 @@ namespace SCardSniffer2.Tests
                     Assert.False(driver.Parameters.Dynamic);
                     Assert.False(Get<ToolStripMenuItem>(form, "installDriverToolStripMenuItem").Enabled);
 
-                    Call(form, "muUninstall_Click", null, EventArgs.Empty);
+                    Call(form, "miUninstall_Click", null, EventArgs.Empty);
                     Assert.Null(DriverAccess.GetDriver(number, DriverAccess.AccessModeE.READ));
                     Assert.Equal(-1, Get<int>(form, "driverInstanceNumber"));
                     Assert.True(Get<ToolStripMenuItem>(form, "installDriverToolStripMenuItem").Enabled);
