@@ -18,7 +18,7 @@ namespace VeldaNix.PCSC.Bridge.Utils
 
         private SafeFileHandle m_StreamHandle;
         private byte[] m_Buffer = new byte[65564];
-        private int m_Lenght;
+        private int m_Length;
         private byte[] previousBuffer; // Add to clean the communication
         private bool disposed = false;
 
@@ -91,10 +91,10 @@ namespace VeldaNix.PCSC.Bridge.Utils
             }
             lock (m_Buffer)
             {
-                m_Lenght += count;
+                m_Length += count;
             }
             OnDataReceived(); // Send the byte receive
-            m_Lenght = 0; // Clear the buffer
+            m_Length = 0; // Clear the buffer
         }
 
         protected void ReadCompletionError()
@@ -176,7 +176,7 @@ namespace VeldaNix.PCSC.Bridge.Utils
                     }
                     m_StreamHandle.Close();
                 }
-                disposed = true;;
+                disposed = true;
             }
         }
 
@@ -260,8 +260,8 @@ namespace VeldaNix.PCSC.Bridge.Utils
         {
             int i;
 
-            cmde = new Byte[m_Lenght];
-            Array.Copy(m_Buffer, 0, cmde, 0, m_Lenght);
+            cmde = new Byte[m_Length];
+            Array.Copy(m_Buffer, 0, cmde, 0, m_Length);
 
             // search start byte
             i = 0;

@@ -21,16 +21,16 @@ namespace VeldaNix.PCSC.Bridge.Utils
         private int m_Length;
         private bool m_DeviceIOControl;
 
-        public AsyncWriter(string deviceFriendlyName, SafeFileHandle streamHandle, bool bType, Logger parentLogger = null)
+        public AsyncWriter(string deviceFriendlyName, SafeFileHandle streamHandle, bool deviceIoControl, Logger parentLogger = null)
         {
             this.logger = new Logger(parentLogger, this, deviceFriendlyName);
             this.logger.level = Library.Debug ? Logger.Level.Debug : Logger.Level.Warning;
 
             m_StreamHandle = streamHandle;
-            if (bType)
+            if (deviceIoControl)
                 ThreadPool.BindHandle(m_StreamHandle);
 
-            m_DeviceIOControl = bType;
+            m_DeviceIOControl = deviceIoControl;
         }
 
         //waits with WaitOne until the previous write has completed
@@ -79,9 +79,9 @@ namespace VeldaNix.PCSC.Bridge.Utils
                 {
                     if (m_DeviceIOControl)
                     {
-                        uint IOCTL_SMARTCARD_POWER = (uint)UnsafeNativeMethods.Code(3499);
+                        uint IOCTL_SEND_TO_DRIVER = UnsafeNativeMethods.Code(3499);
                         retVal = UnsafeNativeMethods.DeviceIoControl(
-                          m_StreamHandle, IOCTL_SMARTCARD_POWER,
+                          m_StreamHandle, IOCTL_SEND_TO_DRIVER,
                           bindingsForPinningLocal, (uint)this.Length,
                           null, 0, IntPtr.Zero, writeOp);
                     }
@@ -167,17 +167,17 @@ namespace VeldaNix.PCSC.Bridge.Utils
                             len = cmde[9];
                             len += 18;
                         }
-                        if ((long)numBytes >= len)
+                        if (numBytes >= len)
                         {
                             logger.debug("(device io completion) {0}", BinConvert.ToHex(cmde));
-                            Int64 retval = (long)BitConverter.ToInt64(cmde, 0);
+                            Int64 retval = BitConverter.ToInt64(cmde, 0);
                             if (retval == 2147451728)
                             {
-                                retval = (long)BitConverter.ToInt64(cmde, 8);
+                                retval = BitConverter.ToInt64(cmde, 8);
                                 if (retval == 592 || retval == 336)
                                 {
                                     this.Length = 0;
-                                    if ((long)numBytes > len)
+                                    if (numBytes > len)
                                         logger.debug("(device io completion) length of buffer is {0}, header says {1}", numBytes, len);
                                 }
                                 else
